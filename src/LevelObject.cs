@@ -111,12 +111,16 @@ public class LevelObject : PRScriptableObject
 
 	/// <summary>
 	/// Hundredths are truncated. For example, 75.456 s gives 456 ms * 0.1 = 45, shown as
-	/// "01:15.45". Hours excludes whole days, so 90000 s shows "01:00:00.00".
+	/// "01:15.45". A whole day or more shows TIME_OVERFLOW_MESSAGE.
 	/// </summary>
 	private string BuildTimeString(float seconds)
 	{
 		TimeSpan timeSpan = TimeSpan.FromSeconds(seconds);
-		if (timeSpan.Hours > 0)
+		if (timeSpan.Days > 0)
+		{
+			return TIME_OVERFLOW_MESSAGE;
+		}
+		else if (timeSpan.Hours > 0)
 		{
 			return string.Format("{0:00}:{1:00}:{2:00}.{3:00}",
 			                     timeSpan.Hours,

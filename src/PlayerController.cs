@@ -92,10 +92,10 @@ public class PlayerController : PVMonoBehaviour
     public List<FingerSession> fingersAction = new List<FingerSession>();
     public List<FingerSession> fingersMovement = new List<FingerSession>();
     /// <summary>
-    /// With a capacity of one, OverlapAreaNonAlloc fills at most one entry, so each area query sees
-    /// at most one collider.
+    /// Room for several hits, so that GetColliderInArea can choose among all the colliders that an
+    /// area touches.
     /// </summary>
-    private Collider2D[] collisionHits = new Collider2D[1];
+    private Collider2D[] collisionHits = new Collider2D[8];
 
     public FootStepAudioPlayer footStepPlayer;
 
@@ -487,6 +487,17 @@ public class PlayerController : PVMonoBehaviour
             return;
 
         UpdateMovement();
+    }
+
+    /// <summary>
+    /// Hands the visualizer beside the hero the values that it draws from.
+    /// </summary>
+    void OnDrawGizmos()
+    {
+        PlayerVisualizer visualizer = GetComponent<PlayerVisualizer>();
+
+        if (visualizer != null)
+            visualizer.Visualize(footCollision != null, hasSideCollisionLeft || hasSideCollisionRight, colliderBorderLeft, colliderBorderRight, colliderBorderUp, colliderBorderDown, constantForce, currentSpeedMultiplier, jumpForce, ignoreLayers);
     }
 
     private bool CheckGrounded()

@@ -34,7 +34,32 @@ public class PlayerVisualizer : MonoBehaviour
         LayerMask ignoreLayers
     )
     {
-        
+        DrawArea(colliderBorderDown, grounded);
+        DrawArea(colliderBorderLeft, hasSideCollision);
+        DrawArea(colliderBorderRight, hasSideCollision);
+        DrawArea(colliderBorderUp, false);
+
+        DrawJumpArc(transform.position, constantForce, currentSpeedMultiplier, jumpForce, ignoreLayers);
+    }
+
+    /// <summary>
+    /// Outlines the area from its corners, stronger while that side touches something.
+    /// </summary>
+    private void DrawArea(ColliderBorderArea area, bool activated)
+    {
+        Rect rect = area.GetRect();
+
+        upperLeft = new Vector2(rect.min.x, rect.max.y);
+        upperRight = rect.max;
+        lowerLeft = rect.min;
+        lowerRight = new Vector2(rect.max.x, rect.min.y);
+
+        Gizmos.color = new Color(1, 0, 0, activated ? ACTIVATED_ALPHA : NOT_ACTIVATED_ALPHA);
+
+        Gizmos.DrawLine(upperLeft, upperRight);
+        Gizmos.DrawLine(upperRight, lowerRight);
+        Gizmos.DrawLine(lowerRight, lowerLeft);
+        Gizmos.DrawLine(lowerLeft, upperLeft);
     }
 
     /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using RenvaTra.ChainReactions;
 using RenvaTra.InCommon;
 using RenvaTra.InCommon.StateMachines;
@@ -6,6 +8,9 @@ using RenvaTra.ProgrammableValidation;
 using RenvaTra.ProgrammableResource;
 using UnityEngine;
 using Object = UnityEngine.Object;
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
 
 namespace RenvaTra.Applications
 {
@@ -31,8 +36,23 @@ namespace RenvaTra.Applications
 			return "Assemble from '../Database' and '../Scenes'";
 		}
 
+		/// <summary>
+		/// Fills the database with the assets in the folder Database beside this asset, and the
+		/// scenes to load with the names of the scenes in the folder Scenes beside it.
+		/// </summary>
 		public override void OnGenerate(OperationResultHandler pHandler)
 		{
+#if UNITY_EDITOR
+			string folder = Path.GetDirectoryName(AssetDatabase.GetAssetPath(this));
+
+			database.attributes = AssetDatabase.FindAssets("t:ScriptableObject", new[] { folder + "/Database" })
+				.Select(guid => AssetDatabase.LoadAssetAtPath<ScriptableObject>(AssetDatabase.GUIDToAssetPath(guid)))
+				.ToList();
+
+			scenesToLoad = AssetDatabase.FindAssets("t:SceneAsset", new[] { folder + "/Scenes" })
+				.Select(guid => Path.GetFileNameWithoutExtension(AssetDatabase.GUIDToAssetPath(guid)))
+				.ToArray();
+#endif
 		}
 
 		public override void OnValidation(OperationResultHandler pHandler)

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FootStepAudioPlayer : MonoBehaviour
+{
+    public AudioClip landClip;
+
+    public void LandSFX()
+    {
+        GetComponent<AudioSource>().PlayOneShot(landClip);
+    }
+}

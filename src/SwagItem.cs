@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+public class SwagItem : ScriptableObject
+{
+    [NonSerialized]
+    public bool equipped;
+}
