@@ -99,7 +99,7 @@ public static class Scenes
         root.poolFireballLarge = Pool<FireballLarge>(1);
     }
 
-    public static SheMain Main(ApplicationModule moduleGlobal, ModuleGUI moduleGUI)
+    public static SheMain MainObject(ApplicationModule moduleGlobal, ModuleGUI moduleGUI)
     {
         GameObject main = Host.Make("Main");
         main.AddComponent<AudioSource>().clip = Host.Clip("theme");
@@ -130,7 +130,7 @@ public static class Scenes
             trap.AddComponent<Animator>();
             trap.AddComponent<TrapStatic>().googleKey = "spikes";
             Host.Make("Start", null, 0, 1).AddComponent<Checkpoint>();
-            Main(new ApplicationModule(), new ModuleGUI());
+            MainObject(new ApplicationModule(), new ModuleGUI());
         });
         return Object.FindObjectOfType<PlayerController>();
     }
@@ -226,7 +226,7 @@ public static class Scenes
 
         ApplicationModule moduleGlobal = new ApplicationModule();
         moduleGlobal.database.attributes.Add(new GameDesign { flagsForTier = new[] { 1, 2, 4, 5 }, maxLives = 5 });
-        SheMain main = Main(moduleGlobal, new ModuleGUI { scenesToLoad = new[] { "SceneGUI" } });
+        SheMain main = MainObject(moduleGlobal, new ModuleGUI { scenesToLoad = new[] { "SceneGUI" } });
         main.gameObject.SendMessage("Awake");
         return main;
     }

@@ -27,10 +27,6 @@ namespace Prime31
 
         public static void init(string consumerKey, string consumerSecret, string callbackUrlScheme)
         {
-            if (TwitterManager.twitterInitializedEvent != null)
-            {
-                TwitterManager.twitterInitializedEvent();
-            }
         }
 
         public static bool isLoggedIn()
