@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using RenvaTra.Applications;
-using RenvaTra.InCommon;
 using UnityEditor;
 using UnityEngine;
 using Xunit;
