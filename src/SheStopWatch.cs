@@ -48,6 +48,7 @@ public class SheStopWatch
 
 	public void Start()
 	{
+		savedTime = totalTime;
 		startTime = timeProvider.Now();
 		IsRunning = true;
 	}

@@ -206,6 +206,7 @@ public class SheTwitterAndroid : SheTwitterAbstract
         Action onFail = OnGetHomeTimelinePostsFailed;
         this.onRequestDidFailEvent = onFail;
 
+        doingRequest = true;
         performRequest("get", "/1.1/statuses/home_timeline.json", null);
     }
 
@@ -223,7 +224,8 @@ public class SheTwitterAndroid : SheTwitterAbstract
         var postParams = new Dictionary<string, string>(1);
         postParams.Add("screen_name", currentUserScreenName);
 
-        performRequest("get", "/1.1/statuses/user_timeline.json", null);
+        doingRequest = true;
+        performRequest("get", "/1.1/statuses/user_timeline.json", postParams);
     }
 
     #endregion

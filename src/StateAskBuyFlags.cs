@@ -307,6 +307,8 @@ public class StateAskBuyFlags : StateGUIBase
             {
                 spikeball.Resume();
             }
+
+            gameRoot.worldGUICamera.enabled = true;
             
             foreach (var fireball in gameRoot.poolFireball.poolHome.inUse)
             {

@@ -50,6 +50,7 @@ public class BuyFlagsTests
         Assert.Equal(4, View().textFlagsCurrent.to);
         Assert.True(main.session.sheTime.paused);
         Assert.Equal(0, Object.FindObjectOfType<SpikeBall>().GetComponent<Animator>().speed);
+        Assert.False(Object.FindObjectOfType<GameRoot>().worldGUICamera.enabled);
 
         IState dialog = main.stateMachine.currentState;
         View().buttonIncreaseMax.gameObject.SendMessage("OnMouseUpAsButton");
@@ -61,6 +62,7 @@ public class BuyFlagsTests
         Assert.Same(returnState, main.stateMachine.currentState);
         Assert.False(main.session.sheTime.paused);
         Assert.Equal(1, Object.FindObjectOfType<SpikeBall>().GetComponent<Animator>().speed);
+        Assert.True(Object.FindObjectOfType<GameRoot>().worldGUICamera.enabled);
     }
 
     [Fact]

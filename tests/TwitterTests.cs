@@ -69,6 +69,24 @@ public class TwitterTests : IDisposable
     }
 
     [Fact]
+    public void PostIsDroppedWhileATimelineRequestIsPending()
+    {
+        twitter.Login(() => { }, () => { });
+        Post("first");
+        Action<object> deliver = Prime31.TwitterManager.requestDidFinishEvent;
+        object pending = null;
+        Prime31.TwitterManager.requestDidFinishEvent = result => pending = pending ?? result;
+        string[] posts = null;
+        twitter.GetHomeTimelinePosts(x => posts = x);
+        Post("second");
+        Prime31.TwitterManager.requestDidFinishEvent = deliver;
+        deliver(pending);
+
+        Assert.Equal(new[] { "posted first" }, said);
+        Assert.Equal("first", posts[0]);
+    }
+
+    [Fact]
     public void TimelineKeepsTenTexts()
     {
         twitter.Login(() => { }, () => { });
