@@ -133,10 +133,9 @@ public class StateAskBuyFlags : StateGUIBase
             viewAskBuyFlags.textShowIncreasedNumber.text = string.Empty;
         }
 
-        int currentPlacedFlags = currentFlags;
         // Both counters start by showing the current flag count.
-        viewAskBuyFlags.textFlagsCurrent.text.text = currentPlacedFlags.ToString();
-        viewAskBuyFlags.textFlagsMax.text.text = currentPlacedFlags.ToString();
+        viewAskBuyFlags.textFlagsCurrent.text.text = currentFlags.ToString();
+        viewAskBuyFlags.textFlagsMax.text.text = currentFlags.ToString();
 
         moduleGUI.viewManager.SetShowingViews(viewGameRunning, viewAskBuyFlags, moduleGUI.viewManager.GetView<ViewPointer>());
     }
@@ -183,8 +182,6 @@ public class StateAskBuyFlags : StateGUIBase
         {
             viewAskBuyFlags.sequenceJuice.Play(() =>
             {
-                int nextMax = moduleGlobal.database.GetFirstAttribute<GameDesign>().GetMaxFlags();
-
                 // The flag goes down at the player's last grounded position before play resumes.
                 PlaceFlag();
 
@@ -197,8 +194,6 @@ public class StateAskBuyFlags : StateGUIBase
         {
             viewAskBuyFlags.sequenceJuice.Play(() =>
             {
-                int nextMax = moduleGlobal.database.GetFirstAttribute<GameDesign>().GetMaxFlags();
-
                 RestoreLivesToMax();
                 
                 // A fresh state recomputes the counts and the price for the newly owned tier.
@@ -226,7 +221,6 @@ public class StateAskBuyFlags : StateGUIBase
         {
             ++session.gameSession.usedPoolFlags;
 
-            int flagTier = gameDesign.GetMaxFlags();
             levelRoot.PlaceCheckpointsAtPosition(gameRoot.player.lastGroundedPos, gameRoot.player.currentCheckpoint, gameRoot.player, false, true);
         }
     }
