@@ -200,11 +200,8 @@ public class SheTwitterAndroid : SheTwitterAbstract
     {
         if (doingRequest || !IsLoggedIn) return;
 
-        Action<object> onFinish = (obj) => { result(OnGetHomeTimelinePosts(obj)); };
-        this.onRequestDidFinishEvent = onFinish;
-
-        Action onFail = OnGetHomeTimelinePostsFailed;
-        this.onRequestDidFailEvent = onFail;
+        this.onRequestDidFinishEvent = (obj) => { result(OnGetHomeTimelinePosts(obj)); };
+        this.onRequestDidFailEvent = OnGetHomeTimelinePostsFailed;
 
         doingRequest = true;
         performRequest("get", "/1.1/statuses/home_timeline.json", null);
@@ -215,11 +212,8 @@ public class SheTwitterAndroid : SheTwitterAbstract
         if (doingRequest || !IsLoggedIn) return;
 
         // The user timeline is parsed the same way as the home timeline.
-        Action<object> onFinish = (obj) => { result(OnGetHomeTimelinePosts(obj)); };
-        this.onRequestDidFinishEvent = onFinish;
-
-        Action onFail = OnGetHomeTimelinePostsFailed;
-        this.onRequestDidFailEvent = onFail;
+        this.onRequestDidFinishEvent = (obj) => { result(OnGetHomeTimelinePosts(obj)); };
+        this.onRequestDidFailEvent = OnGetHomeTimelinePostsFailed;
 
         var postParams = new Dictionary<string, string>(1);
         postParams.Add("screen_name", currentUserScreenName);
