@@ -34,7 +34,7 @@ public class PoolFireball : PRPool<Fireball>
             else
             {
                 // Entries that are not fireballs are only logged and stay in use.
-                Debug.LogWarning((string.Format("Pool contains non fireball object: {0}", poolHome.inUse[i].name)));
+                Debug.LogWarning(string.Format("Pool contains non fireball object: {0}", poolHome.inUse[i].name));
             }
         }
     }

@@ -87,9 +87,7 @@ namespace RenvaTra.Applications
 				}
 
 				var ch = new ChainReaction();
-				var rtn = NeedsPreload(state as IApplicationState, ch);
-				
-				if (rtn)
+				if (NeedsPreload(state as IApplicationState, ch))
 				{
 					var loadState = CreateLoadState();
 					
