@@ -81,18 +81,18 @@ public class PlayerVisualizer : MonoBehaviour
         int ignore = ignoreLayers.value;
         ignore = ~ignore;   // flip to get what we are interested in, not what we need to ignore
         
-        int trails = 1;
+        int step = 1;
 
         while (true)
         {
-            float steps = Time.fixedDeltaTime * trails;
+            float time = Time.fixedDeltaTime * step;
 
-            if (steps > maxTimeDrawJumpArc)
+            if (time > maxTimeDrawJumpArc)
                 break;
 
-            Vector2 test = PlotTrajectoryAtTime(startPos, startVelocity, steps);
+            Vector2 next = PlotTrajectoryAtTime(startPos, startVelocity, time);
 
-            if ((hit = Physics2D.Linecast(previous, test, ignore)))
+            if ((hit = Physics2D.Linecast(previous, next, ignore)))
             {
                 Gizmos.DrawSphere(hit.point, 0.2f);
 
@@ -100,11 +100,11 @@ public class PlayerVisualizer : MonoBehaviour
             }
             else
             {
-                Gizmos.DrawLine(previous, test);
-                previous = test;
+                Gizmos.DrawLine(previous, next);
+                previous = next;
             }
 
-            trails++;
+            step++;
         }
 
     }
